@@ -1,8 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class Enemy : Character{
-	ArrayList dataList;
+public partial class Enemy : Character{
 	void doEnemyBrock(){
 		if(!targetObj || Common.getDist(targetObj.pos.x-pos.x, targetObj.pos.z-pos.z)>22){
 			stateFrame=0;

@@ -8,7 +8,7 @@ public partial class Enemy : Character {
 	}
 	
 	// Use this for initialization
-	override public void Start () {
+	new public void Start () {
 		base.Start();
 		initEnemy();
 	}

@@ -1,0 +1,60 @@
+// Stand-in for Unity's uGUI (UnityEngine.UI) and UnityEvent (UnityEngine.Events): Text, Image and
+// Button with onClick. Nothing is drawn; the host reads Text.text and presses buttons.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction a) { listeners.Add(a); }
+        public void RemoveListener(UnityAction a) { listeners.Remove(a); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize = 14;
+        public TextAnchor alignment;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public Sprite overrideSprite;
+        public float fillAmount = 1f;
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        /// <summary>What a click on the button does in Unity: onClick, when active and interactable.</summary>
+        public void Press()
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+}
