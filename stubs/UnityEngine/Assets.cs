@@ -19,7 +19,11 @@ namespace UnityEngine
         public static void Register(string path, Object asset) { assets[path] = asset; }
 
         /// <summary>Untyped loads in the game are sounds unless the host registered the name, so the blank is a clip.</summary>
-        public static Object Load(string path) { return Load(path, typeof(AudioClip)); }
+        public static Object Load(string path)
+        {
+            Object o;
+            return assets.TryGetValue(path, out o) ? o : Load(path, typeof(AudioClip));
+        }
 
         public static Object Load(string path, Type type)
         {

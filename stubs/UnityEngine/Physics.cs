@@ -105,6 +105,13 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
         public static int defaultSolverIterations = 6;
+        static readonly bool[,] ignored = new bool[32, 32];
+
+        /// <summary>The layer collision matrix of the project's settings.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { ignored[layer1, layer2] = ignored[layer2, layer1] = ignore; }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1, layer2]; }
+        static bool Ignored(Collider a, Collider b) { return ignored[a.gameObject.layer & 31, b.gameObject.layer & 31]; }
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>A collider's shape in world space: a box (centre, axes, half extents), a sphere, or a capsule.</summary>
@@ -361,7 +368,7 @@ namespace UnityEngine
             reach.extents += new Vector3(Math.Abs(motion.x), Math.Abs(motion.y), Math.Abs(motion.z)) + Vector3.one * (cc.stepOffset + 0.1f);
             foreach (Collider c in AllColliders())
             {
-                if (c.isTrigger || c is CharacterController || c.transform.IsChildOf(t) || t.IsChildOf(c.transform)) continue;
+                if (c.isTrigger || c is CharacterController || c.transform.IsChildOf(t) || t.IsChildOf(c.transform) || Ignored(cc, c)) continue;
                 WorldShape w = Shape(c);
                 if (!w.Box().Intersects(reach)) continue;
                 if (Overlap(me, w, 0.001f)) continue; // already inside: let it move out
@@ -378,49 +385,53 @@ namespace UnityEngine
             Vector3 flat = new Vector3(motion.x, 0f, motion.z);
             if (flat.sqrMagnitude > 0f)
             {
-                if (!blocked(flat)) done = flat;
+                if (Free(blocked, Vector3.zero, flat) >= 1f) done = flat;
                 else
                 {
                     Vector3 up = Vector3.up * cc.stepOffset;
-                    if (cc.stepOffset > 0f && !blocked(up) && !blocked(up + flat))
-                    {
-                        float f = Search(blocked, up + flat, -up);
-                        done = up + flat - up * f;
-                    }
+                    if (cc.stepOffset > 0f && Free(blocked, Vector3.zero, up) >= 1f && Free(blocked, up, flat) >= 1f)
+                        done = up + flat - up * Free(blocked, up + flat, -up);
                     else
                     {
                         flags |= CollisionFlags.Sides;
                         Vector3 sx = new Vector3(motion.x, 0f, 0f), sz = new Vector3(0f, 0f, motion.z);
-                        if (motion.x != 0f && !blocked(sx)) done = sx;
-                        else if (motion.z != 0f && !blocked(sz)) done = sz;
-                        else done = flat * Search(blocked, Vector3.zero, flat);
+                        if (motion.x != 0f && Free(blocked, Vector3.zero, sx) >= 1f) done = sx;
+                        else if (motion.z != 0f && Free(blocked, Vector3.zero, sz) >= 1f) done = sz;
+                        else done = flat * Free(blocked, Vector3.zero, flat);
                     }
                 }
             }
             if (motion.y != 0f)
             {
                 Vector3 v = new Vector3(0f, motion.y, 0f);
-                if (blocked(done + v))
-                {
-                    flags |= motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
-                    done += v * Search(blocked, done, v);
-                }
-                else done += v;
+                float f = Free(blocked, done, v);
+                if (f < 1f) flags |= motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
+                done += v * f;
             }
             t.position += done;
             return flags;
         }
 
-        /// <summary>The largest fraction of step that can be added to start without being blocked.</summary>
-        static float Search(Func<Vector3, bool> blocked, Vector3 start, Vector3 step)
+        /// <summary>
+        /// How much of step (a fraction) can be added to start before the shape is blocked: the path
+        /// is walked in short steps so thin colliders are not skipped, then the first block is narrowed.
+        /// </summary>
+        static float Free(Func<Vector3, bool> blocked, Vector3 start, Vector3 step)
         {
-            float lo = 0f, hi = 1f;
-            for (int i = 0; i < 10; i++)
+            int n = Math.Max(1, (int)Math.Ceiling(step.magnitude / 0.2f));
+            float lo = 0f;
+            for (int i = 1; i <= n; i++)
             {
-                float mid = (lo + hi) * 0.5f;
-                if (blocked(start + step * mid)) hi = mid; else lo = mid;
+                float hi = (float)i / n;
+                if (!blocked(start + step * hi)) { lo = hi; continue; }
+                for (int k = 0; k < 10; k++)
+                {
+                    float mid = (lo + hi) * 0.5f;
+                    if (blocked(start + step * mid)) hi = mid; else lo = mid;
+                }
+                return lo;
             }
-            return lo;
+            return 1f;
         }
 
         // ---- the fixed step: rigidbodies and triggers ----
@@ -456,7 +467,7 @@ namespace UnityEngine
                     Collider a = all[i], b = all[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
                     if (!moving[i] && !moving[j]) continue;
-                    if (a.gameObject == b.gameObject) continue;
+                    if (a.gameObject == b.gameObject || Ignored(a, b)) continue;
                     if (!boxes[i].Intersects(boxes[j]) || !Overlap(shapes[i], shapes[j], 0f)) continue;
                     now.Add(new KeyValuePair<Collider, Collider>(a, b));
                 }
@@ -482,6 +493,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour b && !b.destroyed) Engine.Send(b, message, other);
         }
 
-        internal static void Reset() { touching.Clear(); }
+        internal static void Reset() { touching.Clear(); Array.Clear(ignored, 0, ignored.Length); }
     }
 }
