@@ -286,7 +286,7 @@ static class Prefabs
         if (boss != null)
         {
             Enemy_(boss, null).transform.SetParent(room.transform, false);
-            room.transform.Find(boss).localPosition = new Vector3(0, 0, 14);
+            room.transform.Find(boss).localPosition = new Vector3(0, 0, 4);
             return room;
         }
         foreach (char c in Exits(exitKey))

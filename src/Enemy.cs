@@ -12,6 +12,59 @@ public partial class Enemy : Character {
 		base.Start();
 		initEnemy();
 	}
+
+	new public void FixedUpdate () {
+		base.FixedUpdate();
+		// An enemy state is its base state plus AIINTRO..AIATTACK6, so the state rounded down to
+		// its tens names the routine.
+		int ai = state / 10 * 10;
+		if(state == S_WAIT) doWait();
+		else if(state == S_MIDBOSSWAIT || state == S_MIDBOSSINTRO) doMidBossWait();
+		else if(state == S_AROUNDWALL) doAroundWall();
+		else if(ai == ENEMYTROOP1) doEnemyTroop1();
+		else if(ai == ENEMYZAMBARBONE) doEnemyZambarbone();
+		else if(ai == ENEMYREBEL1) doEnemyRebel1();
+		else if(ai == ENEMYWATCHER1) doEnemyWatcher();
+		else if(ai == ENEMYBROCK) doEnemyBrock();
+		else if(ai == ENEMYSHIELDGUARD) doEnemyShieldGuard();
+		else if(ai == ENEMYANUBURAK) doEnemyAnuburak();
+		else if(ai == TURRET1) doTurret1();
+		else if(ai == ENEMYBAKER) doBaker();
+		else if(ai == SKELETONTURRET1) doSkeletonTurret1();
+		else if(ai == ENEMYWALLACE) doEnemyWallace();
+		else if(ai == ENEMYBAT1) doEnemyBat1();
+		else if(ai == TURRETCLASSIC1) doTurretClassic1();
+		else if(ai == TURRETGAS1) doTurretGas1();
+		else if(ai == ENEMYSPECTRE) doEnemySpectre();
+		else if(ai == ENEMYPOLIANA) doEnemyPoliana();
+		else if(ai == ENEMYGIANTRAT) doEnemyGiantRat();
+		else if(ai == ENEMYVAMPIREBAT) doEnemyVampireBat();
+		else if(ai == ENEMYRATKING) doRatKing();
+		else if(ai == ENEMYWORMULON) doWormulon();
+		else if(ai == ENEMYSPECTRE2) doEnemySpectre2();
+		else if(ai == TURRETWALL1) doTurretWall1();
+		else if(ai == ENEMYSLIME) doEnemySlime();
+		else if(ai == ENEMYKNIGHT) doEnemyKnight();
+		else if(ai == ENEMYSHMEENUS) doEnemyShmeenus();
+		else if(ai == ENEMYGNOME) doEnemyGnome();
+		else if(ai == ENEMYWIZARD) doWizard();
+		else if(ai == ENEMYHUNTER) doHunter();
+		else if(ai == ENEMYTREANT) doTreant();
+		else if(ai == ENEMYSERPENT) doSerpent();
+		else if(ai == ENEMYBARKER) doBarker();
+		else if(ai == ENEMYDEATH) doDeath();
+		else if(ai == ENEMYGOGAMEL) doGogamel();
+		else if(ai == ENEMYCRAB) doCrab();
+		else if(ai == ENEMYSCHNOODLE) doSchnoodle();
+		else if(ai == ENEMYABORSPAWNER) doAbor();
+		else if(ai == ENEMYABOR) doAbor();
+		else if(ai == ENEMYMAGNEMMAR) doMagnemmar();
+		else if(ai == ENEMYTOM) doTom();
+		else if(ai == ENEMYCYCLONIUS) doCyclonius();
+		else if(ai == BREAKABLECRATE) doBreakableCrate();
+		else if(ai == ENEMYPROPHET) doProphet();
+		else if(ai == ENEMYSHMEENUSSMALL) doProphet();
+	}
 	
 	private void initEnemy () {
 		// Each per-name block below may override these defaults; a name that matches no block

@@ -870,18 +870,19 @@ public class GameUI : MonoBehaviour
 	
 	public static float addXP(float val) {
 		if(myLevel[myCharID] >= maxLevel) {
-			myXP[saveRecordID] = 0;
-			return myXP[saveRecordID];
+			myXP[myCharID] = 0;
+			return myXP[myCharID];
 		}
 		
-		myXP[saveRecordID] += val;
-		if(myXP[saveRecordID] > getMaxXP(myLevel[myCharID])) {
-			myXP[saveRecordID] -= getMaxXP(myLevel[myCharID]);
+		myXP[myCharID] += val;
+		if(myXP[myCharID] > getMaxXP(myLevel[myCharID])) {
+			myXP[myCharID] -= getMaxXP(myLevel[myCharID]);
 			myLevel[myCharID]++;
 			if(Player.GetMyPlayer())
 				Player.GetMyPlayer().level = myLevel[myCharID];
 			
 			levelUpFrame = Common.FrameCount();
+			doLevelUp();
 			Player.GetMyPlayer().updateStats();
 			if(myLevel[myCharID] == 2) {
 				showBtnFrame = Common.FrameCount() + 0;
@@ -893,7 +894,7 @@ public class GameUI : MonoBehaviour
 			
 			Common.PlayForcedSound("char" + getCharName(myCharID) + "levelup");
 		}
-		return myXP[saveRecordID];
+		return myXP[myCharID];
 	}
 	
 	public static int getMaxXP(int lv) {
@@ -2873,7 +2874,7 @@ public class GameUI : MonoBehaviour
 				myTexture = (Texture)Resources.Load("uixpbar0", typeof(Texture));
 				GUI.DrawTexture(GameUI.ResizeGUI(490, 235, 228, 33), myTexture);
 				myTexture = (Texture)Resources.Load("uixpbar1", typeof(Texture));
-				GUI.DrawTexture(GameUI.ResizeGUI(490, 235, 228 * myXP[saveRecordID] / GameUI.getMaxXP(myLevel[myCharID]), 33), myTexture);
+				GUI.DrawTexture(GameUI.ResizeGUI(490, 235, 228 * myXP[myCharID] / GameUI.getMaxXP(myLevel[myCharID]), 33), myTexture);
 				GameUI.mediumStyle.normal.textColor = Color.white;
 				if(myLevel[myCharID] >= maxLevel)
 					DrawOutline(GameUI.ResizeGUI(500, 232, 100, 30), "Lv.Max", 2, GameUI.mediumStyle);

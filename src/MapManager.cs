@@ -532,6 +532,8 @@ public class MapManager : MonoBehaviour
         else if (GameUI.mapID == 4)
         {
             GameUI.stageID = 1;
+            SetupRoomPrefabLink(1);
+            roomPool = roomPool1;
             totalRoomCount = 12;
             startRoom = startingRooms[1];
             specialRoomSpawn.Add(specialRooms[1]);
@@ -562,6 +564,7 @@ public class MapManager : MonoBehaviour
                 
             if (GameUI.mapID == 6)
             {
+                SetupRoomPrefabLink(4);
                 roomPool = roomPool4;
                 specialRoomSpawn.Add(specialRooms[9]);
                 bossRoomSpawn.Add(bossRooms[4]);
@@ -569,6 +572,7 @@ public class MapManager : MonoBehaviour
             }
             if (GameUI.mapID == 8)
             {
+                SetupRoomPrefabLink(5);
                 roomPool = roomPool5;
                 specialRoomSpawn.Add(specialRooms[10]);
                 specialRoomSpawn.Add(specialRooms[11]);
@@ -697,7 +701,7 @@ public class MapManager : MonoBehaviour
         var wayList = new ArrayList();
         while (genRoomCount > 0)
         {
-            while (genList.Count > 0)
+            if (genList.Count == 0)
             {
                 print("genList.Count == 0");
                 break;
@@ -2616,6 +2620,16 @@ public class MapManager : MonoBehaviour
                         }
                     }
                 }
+            }
+
+            // The stage is cleared once the living player stands in the exit room and no boss is
+            // alive.
+            if (myPlayer != null && myPlayer.hp > 0 &&
+                Common.getDist(myPlayer.transform.position.x - exitPos.x, myPlayer.transform.position.z - exitPos.z) < 10 &&
+                (GameUI.bossList.Count == 0 || GameUI.getBossHP() <= 0))
+            {
+                GameUI.setState(GameUI.ST_STAGECLEAR);
+                Common.GetInstance().sendStageClear();
             }
         }   
     }

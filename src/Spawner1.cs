@@ -33,7 +33,10 @@ public class Spawner1 : GameObj {
 			if(stateFrame == 30){
 				spawnCount++;
 				GameObj obj = MapManager.GetInstance().spawnEnemyRand(objectID + "_" + spawnCount, transform.position.x + 2, transform.position.z);
-				if(obj != null) obj.transform.SetParent(transform);
+				if(obj != null){
+					obj.transform.SetParent(transform);
+					obj.targetObj = Player.GetMyPlayer();
+				}
 				setState(defaultState);
 			}
 		}else if(state == S_SPAWNERHURT){

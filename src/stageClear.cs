@@ -38,7 +38,7 @@ public class stageClear : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        time = GameUI.startTime = GameUI.endTime;
+        time = GameUI.endTime - GameUI.startTime;
 
 
         // time is read as milliseconds, and the hours field appears only from one hour up.
