@@ -86,10 +86,12 @@ namespace UnityEngine
         public Rect rect;
         public string name;
         public string text;
+        public float alpha = 1f;
         public override string ToString()
         {
             string r = "(" + rect.x.ToString("F0") + "," + rect.y.ToString("F0") + " " + rect.width.ToString("F0") + "x" + rect.height.ToString("F0") + ")";
-            return kind + " " + r + (name != "" ? " " + name : "") + (text != "" ? " \"" + text.Replace("\n", "\\n") + "\"" : "");
+            return kind + " " + r + (name != "" ? " " + name : "") + (text != "" ? " \"" + text.Replace("\n", "\\n") + "\"" : "")
+                + (alpha < 1f ? " (alpha " + alpha.ToString("0.0#") + ")" : "");
         }
     }
 
@@ -167,7 +169,7 @@ namespace UnityEngine
 
         static void Record(string kind, Rect r, string name, string text)
         {
-            if (Recording) items.Add(new GUIItem { kind = kind, rect = r, name = name ?? "", text = text ?? "" });
+            if (Recording) items.Add(new GUIItem { kind = kind, rect = r, name = name ?? "", text = text ?? "", alpha = color.a });
         }
 
         static string TexName(Texture t) { return t != null ? t.name : ""; }
