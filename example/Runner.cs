@@ -109,9 +109,19 @@ public static class Runner
 
     static void Screen_(TextWriter o)
     {
-        foreach (GUIItem item in GUI.LastFrame()) o.WriteLine(item);
+        // An outlined text is drawn many times around its place; it is shown once.
+        GUIItem[] items = GUI.LastFrame().ToArray();
+        for (int i = 0; i < items.Length; i++)
+            if (i + 1 == items.Length || items[i + 1].kind != items[i].kind || items[i + 1].text != items[i].text || items[i].text == "")
+                o.WriteLine(items[i]);
         foreach (Text t in Active<Text>()) o.WriteLine("text " + t.name + " \"" + t.text.Replace("\n", "\\n") + "\"");
-        foreach (Button b in Active<Button>()) o.WriteLine("uibutton " + b.name + (b.interactable ? "" : " (not interactable)"));
+        foreach (Button b in Active<Button>())
+        {
+            Image image = b.GetComponent<Image>();
+            Sprite sprite = image != null ? image.overrideSprite : null;
+            o.WriteLine("uibutton " + b.name + (b.interactable ? "" : " (not interactable)")
+                + (sprite != null ? " image " + sprite.name + " " + sprite.rect.width + "x" + sprite.rect.height : ""));
+        }
     }
 
     static string StateName(int state)

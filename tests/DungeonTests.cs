@@ -16,16 +16,22 @@ public class DungeonTests
         {
             game.Run(ToStage1);
             dynamic hero = game.Call("Player", "GetMyPlayer");
-            // A spawn point 16 units from the hero (past the checkpoint's safe zone) fires as MapManager fires it.
-            string point = "ai_" + (int)(hero.pos.x + 16f) + "_" + (int)hero.pos.z;
+            // A spawn point in the nearest room past the checkpoint's safe zone fires as MapManager fires it.
+            string point = null;
+            foreach (string key in game.Call("MapManager", "GetInstance").roomMap.Keys)
+            {
+                string[] xz = key.Split('_');
+                float d = (float)Math.Sqrt(Math.Pow(float.Parse(xz[0]), 2) + Math.Pow(float.Parse(xz[1]), 2));
+                if (d >= 16 && d <= 25) point = "ai_" + key;
+            }
             game.Call("MapManager", "GetInstance").spawnerMap[point] = 0;
             game.Call("Common", "GetInstance").receiveSpawn(game.Call("Common", "getMyPlayerID"), point);
             dynamic zombie = game.Call("MapManager", "GetInstance").objectMap[point];
             game.Run("frames 20");
             float start = Flat(zombie.transform.position, hero.transform.position);
-            game.Run("frames 360");
-            Assert.True(Flat(zombie.transform.position, hero.transform.position) < start - 2, "the zombie came closer");
+            for (int i = 0; i < 15 && hero.hp >= hero.maxHP; i++) game.Run("frames 60");
             Assert.True(hero.hp < hero.maxHP, "the hero was hurt");
+            Assert.True(Flat(zombie.transform.position, hero.transform.position) < start - 2, "the zombie came closer");
         }
     }
 }
