@@ -79,6 +79,20 @@ public static class Runner
                 Frames(int.Parse(a[axis ? 3 : 2]));
                 pad.Set(a[1], 0f);
                 break;
+            case "drag":
+                // Press at the first point, move to the second over N frames, release.
+                int steps = int.Parse(a[5]);
+                Input.SetMouse(F(a[1]), F(a[2]));
+                Input.SetKey(KeyCode.Mouse0, true);
+                Frames(1);
+                for (int i = 1; i <= steps; i++)
+                {
+                    Input.SetMouse(F(a[1]) + (F(a[3]) - F(a[1])) * i / steps, F(a[2]) + (F(a[4]) - F(a[2])) * i / steps);
+                    Frames(1);
+                }
+                Input.SetKey(KeyCode.Mouse0, false);
+                Frames(1);
+                break;
             case "screen": Screen_(output); break;
             case "world": World(output); break;
             default: output.WriteLine("unknown command " + a[0]); break;
@@ -139,6 +153,15 @@ public static class Runner
         int c = GameUI.myCharID;
         o.WriteLine("state " + StateName(GameUI.state) + " stage " + GameUI.mapID + " coins " + GameUI.totalCoins + " keys " + GameUI.keyCount
             + " lives " + GameUI.getLivesCount() + " level " + GameUI.myLevel[c] + " xp " + GameUI.myXP[c].ToString(CultureInfo.InvariantCulture));
+        // The tavern's lineup of heroes on the hero select.
+        GameObject lineup = GameObject.Find("charSelectObjs");
+        if (lineup != null)
+            foreach (Transform t in lineup.transform)
+            {
+                MeshRenderer r = t.GetComponent<MeshRenderer>();
+                bool dim = r != null && r.material.color.r == 0f && r.material.color.g == 0f && r.material.color.b == 0f;
+                o.WriteLine("hero " + t.name + " " + P(t.position) + " scale " + N(t.localScale.x) + (dim ? " dim" : ""));
+            }
         GameObject root = MapManager.rootRoom;
         if (root == null) return;
         foreach (Transform t in root.transform)
