@@ -170,7 +170,8 @@ static class Prefabs
         GameObject g = Make(name);
         Trigger(g, 1.5f, 0);
         g.AddComponent<Rigidbody>().isKinematic = true;
-        g.AddComponent<FX>();
+        // A blast deals damage and never dies of the hits it takes.
+        g.AddComponent<FX>().dieState = 0;
         Layer(g, layer);
         return g;
     }
@@ -184,13 +185,15 @@ static class Prefabs
         for (int t = 0; t < list.Length; t++)
         {
             GameObject g = Make("weapon" + t);
-            Trigger(g, 0.3f, 0);
+            // Triggers sit just above the weapon's origin, so a weapon laid on the floor does not
+            // touch it.
+            float radius = t == 34 || t == 45 || t == 38 || t == 49 ? 2f : 0.3f;
+            Trigger(g, radius, radius + 0.05f);
             g.AddComponent<Rigidbody>().isKinematic = true;
             if (controlled.Contains(t)) Controller(g, 0.2f, 0.4f).center = Vector3.zero;
             if (t >= 20 && t <= 31) Make("sprite", g).AddComponent<SpriteRenderer>();
             if (t == 33 || t == 44) Make("gun", g, 0, 1, 0);
-            if (t == 34 || t == 45 || t == 38 || t == 49) g.GetComponent<SphereCollider>().radius = 2f;
-            if (t == 35 || t == 46) { BoxCollider b = g.AddComponent<BoxCollider>(); b.isTrigger = true; b.size = new Vector3(4, 2, 1); }
+            if (t == 35 || t == 46) { BoxCollider b = g.AddComponent<BoxCollider>(); b.isTrigger = true; b.size = new Vector3(4, 2, 1); b.center = new Vector3(0, 1.05f, 0); }
             Weapon w = g.AddComponent<Weapon>();
             if (t == 2 || t == 41) w.walkSpeed = 0.13f;
             w.objDie = enemyTypes.Contains(t) ? enemyFx : playerFx;

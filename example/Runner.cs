@@ -162,6 +162,7 @@ public static class Runner
                 bool dim = r != null && r.material.color.r == 0f && r.material.color.g == 0f && r.material.color.b == 0f;
                 o.WriteLine("hero " + t.name + " " + P(t.position) + " scale " + N(t.localScale.x) + (dim ? " dim" : ""));
             }
+        if (Camera.main != null) o.WriteLine("camera " + P(Camera.main.transform.position));
         GameObject root = MapManager.rootRoom;
         if (root == null) return;
         foreach (Transform t in root.transform)

@@ -1,0 +1,209 @@
+// Play in a stage: moving and shooting, enemies, combat and pickups, run from the start through
+// example/. Enemies are put where a test needs them through the game's own spawn points.
+using System;
+using System.Linq;
+using Xunit;
+
+public class PlayTests
+{
+    public const string ToStage1 = DungeonTests.ToStage1;
+
+    static float Flat(dynamic a, dynamic b) { return (float)Math.Sqrt(Math.Pow(a.x - b.x, 2) + Math.Pow(a.z - b.z, 2)); }
+
+    /// <summary>Fires a spawn point of enemy type eid near the hero, as MapManager fires them.</summary>
+    public static dynamic Spawn(GameRun game, int eid, float dx, float dz)
+    {
+        dynamic map = game.Call("MapManager", "GetInstance");
+        dynamic hero = game.Call("Player", "GetMyPlayer");
+        // Weak enemies that spawn near the checkpoint are removed at once; this one is wanted.
+        dynamic far = game.Get("MapManager", "checkPointPos");
+        far.x = 1000f;
+        game.Set("MapManager", "checkPointPos", far);
+        string point = "ai_" + (int)Math.Round((float)hero.pos.x + dx) + "_" + (int)Math.Round((float)hero.pos.z + dz);
+        map.spawnerMap[point] = eid;
+        game.Call("Common", "GetInstance").receiveSpawn(game.Call("Common", "getMyPlayerID"), point);
+        return map.objectMap[point];
+    }
+
+    [Fact]
+    public void TheHeroWalksOnTheGroundShootsThrowsAndCastsAndTheCameraFollows()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1);
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            string world = game.Run("hold D 60\nworld");
+            Assert.True(hero.pos.x > 3f && Math.Abs(hero.pos.y) < 0.1f && hero.pos.z == 0f, "D walks right on the ground");
+            Assert.Contains("camera (" + ((float)hero.pos.x).ToString("F1"), world);
+            float x = hero.pos.x;
+            game.Run("hold UpArrow 60\nhold A 30");
+            Assert.True(hero.pos.z > 3f && hero.pos.x < x - 1f && Math.Abs(hero.pos.y) < 0.1f, "up and A walk forward and left");
+
+            dynamic zombie = Spawn(game, 0, 5, 5);
+            game.Run("hold N 2");
+            float facing = (float)Math.Atan2(zombie.pos.x - hero.pos.x, zombie.pos.z - hero.pos.z) * 180f / (float)Math.PI;
+            Assert.InRange(((float)hero.transform.eulerAngles.y - facing + 540f) % 360f - 180f, -5f, 5f);
+            Assert.Contains("weapon24", game.Run("hold N 20\nworld"));
+
+            // The B skill needs level 2, charge and ammo; magic needs its charge.
+            game.Set("GameUI", "chargeRatioB", 1f);
+            world = game.Run("hold M 5\nworld");
+            Assert.DoesNotContain("weapon33", world);
+            game.Call("GameUI", "addXP", (float)game.Call("GameUI", "getMaxXP", 1) + 1f);
+            int ammo = game.Get("GameUI", "myAmmo");
+            world = game.Run("hold M 5\nworld");
+            Assert.Contains("weapon33", world);
+            Assert.Equal(ammo - 1, game.Get("GameUI", "myAmmo"));
+            game.Set("GameUI", "chargeRatioC", 1f);
+            world = game.Run("hold B 5\nframes 20\nworld");
+            Assert.True(game.Get("GameUI", "chargeRatioC") < 0.01f, "the cast used the charge");
+            Assert.Contains("weapon37", world);
+        }
+    }
+
+    [Fact]
+    public void EnemiesSpawnNearTheHeroRunTheirRoutinesAndABossWakes()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1);
+            dynamic map = game.Call("MapManager", "GetInstance");
+            int waiting = map.spawnerMap.Count;
+            game.Run("hold W 240");
+            Assert.True(map.spawnerMap.Count < waiting, "walking on fired spawn points");
+
+            // A goblin archer shoots at the hero; a spawner calls up enemies of the stage.
+            dynamic archer = Spawn(game, 1, -4, 0);
+            dynamic spawner = Spawn(game, 2, 4, 0);
+            string world = game.Run("frames 300\nworld");
+            Assert.Contains("weapon1 (", world);
+            int called = 0;
+            foreach (dynamic child in spawner.transform) if (child.GetComponent("Enemy") != null) called++;
+            Assert.True(called > 0, "the spawner called up enemies");
+
+            // Near its room the boss wakes with its intro and registers by name.
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic baker = game.Call("UnityEngine.GameObject", "Find", "enemybaker").GetComponent("Enemy");
+            hero.transform.position = hero.pos = baker.transform.position - baker.transform.parent.forward * 12f;
+            game.Run("frames 5");
+            Assert.Equal(baker.ENEMYBAKER + baker.AIINTRO, baker.state);
+            Assert.Equal("THE BAKER", game.Get("GameUI", "bossName"));
+        }
+    }
+
+    [Fact]
+    public void ShotsKillAnEnemyForXPAKillAndCoinsAndADeadHeroEndsTheGame()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1);
+            dynamic bones = Spawn(game, 21, 0, 5);
+            game.Run("frames 2");
+            Assert.Equal(14f, (float)bones.maxHP);
+            int kills = game.Get("GameUI", "enermyKills");
+            for (int i = 0; i < 10 && bones.hp > 0; i++) game.Run("hold N 30");
+            Assert.Equal(0f, (float)bones.hp);
+            Assert.True(game.Get("GameUI", "enermyKills") > kills, "the kill counts");
+            Assert.True(game.Get("GameUI", "myXP")[2] >= 14f, "the damage dealt is XP");
+            Assert.Equal(3, ((object[])game.Get("GameUI", "coins")).Count(c => c != null && ((dynamic)c).activeSelf));
+
+            // Once its start invulnerability is over, a hero with 1 hp dies at an enemy's touch.
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            game.Run("frames 300");
+            hero.hp = 1f;
+            Spawn(game, 0, 2, 0);
+            string screen = game.Run("frames 200\nworld\nscreen");
+            Assert.Contains("state GAMEOVER", screen);
+            Assert.Contains("uibutton btnContinueCoins", screen);
+        }
+    }
+
+    [Fact]
+    public void TouchingItemsCollectsCoinsKeysTheCheckpointAndPowerUps()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1);
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic coin = game.Call("GameUI", "GetInstance").getCoin();
+            coin.transform.position = hero.transform.position + game.Get("UnityEngine.Vector3", "up") * 3f;
+            coin.GetComponent("Pickup").isInit = false;
+            coin.SetActive(true);
+            coin.GetComponent("Pickup").Start();
+            string world = game.Run("frames 60\nworld");
+            Assert.Contains("coins 101 keys 0", world);
+            Assert.Equal(1f, game.Get("stageClear", "coins"));
+            Assert.False(coin.activeSelf);
+
+            foreach (string item in new[] { "pickupkey", "flag" })
+            {
+                dynamic target = game.Call("UnityEngine.GameObject", "Find", item);
+                hero.transform.position = hero.pos = target.transform.position;
+                game.Run("frames 30");
+            }
+            Assert.Equal(1, game.Get("GameUI", "keyCount"));
+            Assert.Equal((float)game.Call("UnityEngine.GameObject", "Find", "flag").transform.position.z, (float)game.Get("MapManager", "checkPointPos").z);
+
+            // The power-ups raise the loadout and hand it to the hero.
+            dynamic map = game.Call("MapManager", "GetInstance");
+            foreach (int i in new[] { 3, 7, 1 })
+            {
+                dynamic item = game.Call("UnityEngine.Object", "Instantiate", map.itemList[i], hero.transform.position, game.Get("UnityEngine.Quaternion", "identity"));
+                game.Run("frames 30");
+            }
+            Assert.Equal(2, game.Get("GameUI", "myWeaponLV"));
+            Assert.Equal(1, game.Get("GameUI", "myPetID1"));
+            Assert.Equal(1, game.Get("GameUI", "myHomingID"));
+            Assert.Equal(2, (int)hero.weaponLV);
+            Assert.Equal(1, (int)hero.petType1);
+        }
+    }
+
+    [Fact]
+    public void ContactHurtsOncePerInvulnerabilityAndOnlyFromAnOpposingTeam()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1 + "frames 300");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            // A skeleton (14 hp) lives through a touch of the hero.
+            dynamic bones = Spawn(game, 21, 6, 6);
+            game.Run("frames 2");
+            dynamic enemyTouch = bones.GetComponent("SphereCollider");
+            hero.hp = hero.maxHP;
+            hero.invFrame = 0;
+            float hp = hero.hp;
+            GameRun.Send(hero, "OnTriggerEnter", enemyTouch);
+            Assert.Equal(hp - (float)bones.damage, (float)hero.hp, 3);
+            Assert.Equal((int)game.Call("Common", "FrameCount") + (int)hero.invFrameHurt, (int)hero.invFrame);
+            // Within the invulnerability a second touch does nothing to the hero; the enemy takes it.
+            float enemyHp = bones.hp;
+            bones.invFrame = 0;
+            GameRun.Send(hero, "OnTriggerEnter", enemyTouch);
+            GameRun.Send(bones, "OnTriggerEnter", hero.GetComponent("CharacterController"));
+            Assert.Equal(hp - (float)bones.damage, (float)hero.hp, 3);
+            Assert.True((float)bones.hp < enemyHp, "touching the invulnerable hero hurts the enemy");
+            // A negative team (an item) never deals damage.
+            dynamic coin = game.Call("GameUI", "GetInstance").getCoin();
+            hero.invFrame = 0;
+            GameRun.Send(hero, "OnTriggerEnter", coin.GetComponent("SphereCollider"));
+            Assert.Equal(hp - (float)bones.damage, (float)hero.hp, 3);
+        }
+    }
+
+    [Fact]
+    public void XPCarriesOverALevelAndStopsAtTheLevelLimit()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1);
+            game.Call("GameUI", "addXP", 350f);
+            Assert.Equal(2, game.Get("GameUI", "myLevel")[2]);
+            Assert.Equal(50f, game.Get("GameUI", "myXP")[2], 3);
+            game.Get("GameUI", "myLevel")[2] = 11;
+            game.Call("GameUI", "addXP", 5000f);
+            Assert.Equal(11, game.Get("GameUI", "myLevel")[2]);
+            Assert.Equal(0f, game.Get("GameUI", "myXP")[2]);
+        }
+    }
+}
