@@ -4,7 +4,7 @@ using Xunit;
 public class StageTests
 {
     // Holding the mouse on the upper middle of the title unlocks every stage (job 5).
-    const string Unlocked = "frames 30\nmouse 600 200\nhold Mouse0 480\nframes 2\nclick btnstart\nframes 3\nclick uiSelectPlay\nframes 3\n";
+    public const string Unlocked = "frames 30\nmouse 600 200\nhold Mouse0 480\nframes 2\nclick btnstart\nframes 3\nclick uiSelectPlay\nframes 3\n";
 
     [Fact]
     public void TheStageChoiceShowsUnlockedStagesTheChosenOneAndStartsIt()
