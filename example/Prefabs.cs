@@ -129,6 +129,13 @@ static class Prefabs
             Trigger(Path(g, "body/leftshoulder"), 0.5f, 0);
             Trigger(Path(g, "body/rightshoulder"), 0.5f, 0);
         }
+        if (name == "enemyknight")
+        {
+            // The knight's flail: an attachment that leaves its owner and follows it.
+            GameObject flail = Make("flail", g, 1, 1, 0);
+            Trigger(flail, 0.5f, 0);
+            flail.AddComponent<Attachment>();
+        }
         if (name == "enemyratking")
         {
             Path(g, "body/rightshoulder/rightarm");
@@ -291,6 +298,29 @@ static class Prefabs
             Enemy_(boss, null).transform.SetParent(room.transform, false);
             room.transform.Find(boss).localPosition = new Vector3(0, 0, 4);
             return room;
+        }
+        if (name == "startingroom0")
+        {
+            // A turning wall, and a turning platform that carries the hero standing on it.
+            GameObject wall = Make("movingwall", room, -6, 0, 12);
+            BoxCollider w = wall.AddComponent<BoxCollider>();
+            w.size = new Vector3(6, 3, 1);
+            w.center = new Vector3(0, 1.5f, 0);
+            wall.AddComponent<MovingWall>().dieState = 0;
+            GameObject platform = Make("platform", room, 6, 0, 12);
+            BoxCollider pad = platform.AddComponent<BoxCollider>();
+            pad.isTrigger = true;
+            pad.size = new Vector3(3, 2, 3);
+            pad.center = new Vector3(0, 1, 0);
+            platform.AddComponent<MovingWall>().dieState = 0;
+            platform.AddComponent<AttachPlatform>();
+        }
+        if (name == "room1_2")
+        {
+            GameObject area = Make("keyArea", room, 0, 0, 14);
+            area.transform.localScale = new Vector3(6, 1, 6);
+            area.AddComponent<MeshRenderer>();
+            area.AddComponent<keyArea>();
         }
         foreach (char c in Exits(exitKey))
         {

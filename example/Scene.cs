@@ -135,6 +135,7 @@ static class Scene
             ui.uiSelectPrice = Label("uiSelectPrice", ui.uiSelectIAP).gameObject;
             ui.uiSelectPlay = Button("uiSelectPlay", ui.uiSelect, ui.chooseChar);
             Button("btnDraw", ui.uiSelect, ui.showDraw);
+            Make("EventSystem", canvas).AddComponent<UnityEngine.EventSystems.EventSystem>().firstSelectedGameObject = ui.uiSelectPlay;
 
             // The draw.
             GameObject drawPanel = Make("uiDraw", canvas, false);

@@ -9,9 +9,7 @@ public class EndTests
     /// <summary>The hero dies at an enemy's touch, once its start invulnerability is over.</summary>
     static void Die(GameRun game)
     {
-        dynamic hero = game.Call("Player", "GetMyPlayer");
-        hero.hp = 1f;
-        hero.onHurt(PlayTests.Spawn(game, 0, 2, 0));
+        PlayTests.Kill(game);
         game.Run("frames 70");
         Assert.Equal(4, game.Get("GameUI", "state"));
     }

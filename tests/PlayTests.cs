@@ -25,6 +25,16 @@ public class PlayTests
         return map.objectMap[point];
     }
 
+    /// <summary>The hero, down to 1 hp, takes an enemy's hit.</summary>
+    public static void Kill(GameRun game)
+    {
+        dynamic hero = game.Call("Player", "GetMyPlayer");
+        dynamic enemy = Spawn(game, 0, 2, 0);
+        game.Run("frames 1");
+        hero.hp = 1f;
+        hero.onHurt(enemy);
+    }
+
     [Fact]
     public void TheHeroWalksOnTheGroundShootsThrowsAndCastsAndTheCameraFollows()
     {

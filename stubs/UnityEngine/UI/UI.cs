@@ -58,3 +58,29 @@ namespace UnityEngine.UI
         }
     }
 }
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>
+    /// Stand-in for Unity's EventSystem driven by Rewired's input module: when a controller is
+    /// attached, its submit action presses the selected uGUI button (the first selected one while
+    /// nothing else is).
+    /// </summary>
+    public class EventSystem : MonoBehaviour
+    {
+        public GameObject firstSelectedGameObject;
+        public GameObject currentSelectedGameObject;
+        public string submitButton = "BtnA";
+
+        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+
+        void Update()
+        {
+            if (Rewired.ReInput.controllers.joystickCount == 0) return;
+            GameObject target = currentSelectedGameObject != null && currentSelectedGameObject.activeInHierarchy ? currentSelectedGameObject : firstSelectedGameObject;
+            if (target == null || !target.activeInHierarchy || !Rewired.ReInput.players.GetPlayer(0).GetButtonDown(submitButton)) return;
+            UI.Button button = target.GetComponent<UI.Button>();
+            if (button != null) button.Press();
+        }
+    }
+}
