@@ -82,7 +82,10 @@ public class PlayTests
             game.Run("hold W 240");
             Assert.True(map.spawnerMap.Count < waiting, "walking on fired spawn points");
 
-            // A goblin archer shoots at the hero; a spawner calls up enemies of the stage.
+            // A goblin archer shoots at the hero; a spawner calls up enemies of the stage. The hero
+            // is kept invulnerable meanwhile, so the spawner keeps finding it alive.
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            hero.invFrame = 100000;
             dynamic archer = Spawn(game, 1, -4, 0);
             dynamic spawner = Spawn(game, 2, 4, 0);
             string world = game.Run("frames 300\nworld");
@@ -92,7 +95,6 @@ public class PlayTests
             Assert.True(called > 0, "the spawner called up enemies");
 
             // Near its room the boss wakes with its intro and registers by name.
-            dynamic hero = game.Call("Player", "GetMyPlayer");
             dynamic baker = game.Call("UnityEngine.GameObject", "Find", "enemybaker").GetComponent("Enemy");
             hero.transform.position = hero.pos = baker.transform.position - baker.transform.parent.forward * 12f;
             game.Run("frames 5");
