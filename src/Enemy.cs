@@ -15,6 +15,8 @@ public partial class Enemy : Character {
 
 	new public void FixedUpdate () {
 		base.FixedUpdate();
+		// Only spawn points hand their enemies a target; the others take the nearest hero.
+		if(!targetObj) targetObj = MapManager.GetInstance().getClosestEnemy(this);
 		// An enemy state is its base state plus AIINTRO..AIATTACK6, so the state rounded down to
 		// its tens names the routine.
 		int ai = state / 10 * 10;

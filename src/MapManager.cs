@@ -459,6 +459,8 @@ public class MapManager : MonoBehaviour
         GameUI.startTime = (int) Time.time * 1000;
         GameUI.keyCountTotalInMap = 0;
 		GameUI.enermyKills = 0;
+        // Each map has its own exit room; map 11's only room stands at the origin.
+        exitPos = Vector3.zero;
 
         stageClear.coins = 0;
         stageClear.kills = 0;

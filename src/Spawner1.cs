@@ -33,10 +33,7 @@ public class Spawner1 : GameObj {
 			if(stateFrame == 30){
 				spawnCount++;
 				GameObj obj = MapManager.GetInstance().spawnEnemyRand(objectID + "_" + spawnCount, transform.position.x + 2, transform.position.z);
-				if(obj != null){
-					obj.transform.SetParent(transform);
-					obj.targetObj = Player.GetMyPlayer();
-				}
+				if(obj != null) obj.transform.SetParent(transform);
 				setState(defaultState);
 			}
 		}else if(state == S_SPAWNERHURT){

@@ -118,7 +118,14 @@ public class EndTests
         using (GameRun game = new GameRun())
         {
             string screen = game.Run(StageTests.Unlocked + "click mapbtn11\nframes 2\nclick btnstart\nframes 400\nworld");
-            Assert.Contains("state STAGECLEAR stage 11", screen);
+            Assert.Contains("state GAME stage 11", screen);
+            // The prophet in the last stage's only room is its boss: while it lives, no clear.
+            dynamic prophet = game.Get("GameUI", "bossList")[0];
+            Assert.Equal("enemyprophet", (string)prophet.name);
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            hero.damage = 9999f;
+            prophet.onHurt(hero);
+            Assert.Contains("state STAGECLEAR stage 11", game.Run("frames 2\nworld"));
             screen = game.Run("frames 490\nclick btnDone\nframes 100\nscreen");
             Assert.Contains("btnskip", screen);
             Assert.Equal("endinganim", game.Call("UnityEngine.GameObject", "Find", "story4(Clone)").GetComponent("Animation").playing);

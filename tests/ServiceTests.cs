@@ -34,6 +34,20 @@ public class ServiceTests
     }
 
     [Fact]
+    public void AnUnreachableServerShowsTheErrorBoxAndLeavesTheHeroLoggedOut()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run("frames 30\nclick btnlogin\nframes 1\nclick btnloginsignup\nframes 1");
+            // Nothing listens on port 1 of this machine.
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");
+            string screen = game.Run("type newUserName nobody\ntype newPassword secret\nclick btnsignup\nframes 3\nscreen");
+            Assert.Contains("\"Signup error\"", screen);
+            Assert.False(game.Get("GameUI", "isLogin"));
+        }
+    }
+
+    [Fact]
     public void ThePromotionPanelShowsTheServersAppsOpensItsStoreAndCloses()
     {
         using (GameRun game = new GameRun())
