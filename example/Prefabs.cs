@@ -6,12 +6,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
-using UnityEngine.UI;
 
 static class Prefabs
 {
     // Layers, as the project's settings name them (src/k/Layers.cs).
-    const int Default = 0, Enemy = 8, PlayerLayer = 9, KillEnemy = 10, KillPlayer = 11, Pickups = 14;
+    const int Enemy = 8, PlayerLayer = 9, KillEnemy = 10, KillPlayer = 11, Pickups = 14;
 
     static readonly string[] clips = { "walk", "shoot", "hurt", "fall", "magic", "attack", "intro", "idle", "jump", "run", "summon", "shoot2", "blast", "flame", "crates", "death" };
 
@@ -109,7 +108,7 @@ static class Prefabs
         "enemygrunter", "enemywizard", "enemyserpent", "enemybarker", "enemydeath", "enemycrab", "enemygogamel", "enemyabor",
         "enemymagnemmarghost", "bombbarrel1", "breakablecrate1", "breakablecrate2", "enemysquid" };
 
-    public static GameObject Enemy_(string name, GameObject fxDie)
+    public static GameObject Enemy_(string name)
     {
         GameObject g = Make(name);
         g.AddComponent<MeshRenderer>();
@@ -145,7 +144,7 @@ static class Prefabs
         return g;
     }
 
-    public static GameObject[] Enemies(GameObject spawnerFx)
+    public static GameObject[] Enemies()
     {
         GameObject[] list = new GameObject[enemyNames.Length];
         for (int i = 0; i < enemyNames.Length; i++)
@@ -165,7 +164,7 @@ static class Prefabs
                 list[i] = s;
                 continue;
             }
-            list[i] = Enemy_(n, null);
+            list[i] = Enemy_(n);
         }
         return list;
     }
@@ -295,7 +294,7 @@ static class Prefabs
         bound.AddComponent<BoxCollider>();
         if (boss != null)
         {
-            Enemy_(boss, null).transform.SetParent(room.transform, false);
+            Enemy_(boss).transform.SetParent(room.transform, false);
             room.transform.Find(boss).localPosition = new Vector3(0, 0, 4);
             return room;
         }

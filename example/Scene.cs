@@ -34,7 +34,7 @@ static class Scene
         Prefabs.CollisionMatrix();
         Engine.assetMode = true;
         GameObject[] heroes = Prefabs.Heroes();
-        GameObject[] enemies = Prefabs.Enemies(null);
+        GameObject[] enemies = Prefabs.Enemies();
         GameObject[] weapons = Prefabs.Weapons();
         GameObject[] effects = Prefabs.EffectList();
         GameObject[] spawns = Prefabs.SpawnList();

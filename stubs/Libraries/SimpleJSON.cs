@@ -25,10 +25,6 @@ namespace SimpleJSON
                 return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0;
             }
         }
-        public virtual float AsFloat
-        {
-            get { float f; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f; }
-        }
         public virtual bool AsBool
         {
             get { bool b; return bool.TryParse(Value, out b) ? b : !string.IsNullOrEmpty(Value); }

@@ -24,8 +24,6 @@ public static class PhotonNetwork
     static readonly PhotonPlayer local = new PhotonPlayer(true, 1, "");
     public static bool connected { get; private set; }
     public static bool inRoom { get; private set; }
-    public static string roomName { get; private set; }
-    public static bool offlineMode;
 
     public static PhotonPlayer player { get { return local; } }
     public static string playerName { get { return local.name; } set { local.name = value ?? ""; } }
@@ -43,7 +41,6 @@ public static class PhotonNetwork
         bool was = connected;
         connected = false;
         inRoom = false;
-        roomName = null;
         if (was) Engine.SendToAll("OnDisconnectedFromPhoton");
     }
 
@@ -51,19 +48,11 @@ public static class PhotonNetwork
     {
         if (!connected) return false;
         inRoom = true;
-        roomName = name;
         Engine.SendToAll("OnJoinedRoom");
         return true;
     }
 
-    public static void LeaveRoom()
-    {
-        inRoom = false;
-        roomName = null;
-        Engine.SendToAll("OnLeftRoom");
-    }
-
-    internal static void Reset() { connected = inRoom = false; roomName = null; local.name = ""; }
+    internal static void Reset() { connected = inRoom = false; local.name = ""; }
 }
 
 public class PhotonView : MonoBehaviour

@@ -89,7 +89,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float d) { string v = Get(key, 'f'); return v == null ? d : float.Parse(v, CultureInfo.InvariantCulture); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string d) { return Get(key, 's') ?? d; }
-        public static bool HasKey(string key) { return Values().ContainsKey(key); }
         public static void DeleteKey(string key) { Values().Remove(key); Save(); }
         public static void DeleteAll() { Values().Clear(); Save(); }
 
@@ -110,8 +109,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static int targetFrameRate = -1;
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
 
         /// <summary>Every URL the game asked to open; nothing is opened.</summary>
         public static readonly List<string> openedURLs = new List<string>();

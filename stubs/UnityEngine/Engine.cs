@@ -340,13 +340,10 @@ namespace UnityEngine
         public static float fixedDeltaTime = 1f / 60f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         internal static bool inFixedStep;
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : (1f / 60f) * timeScale; } }
-        public static float unscaledDeltaTime { get { return 1f / 60f; } }
 
         internal static void BeginFrame()
         {

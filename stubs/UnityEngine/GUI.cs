@@ -32,10 +32,8 @@ namespace UnityEngine
         public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool wordWrap;
-        public bool richText;
         public string name = "";
         public GUIStyleState normal = new GUIStyleState();
-        public GUIStyleState hover = new GUIStyleState();
         public GUIStyleState active = new GUIStyleState();
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
@@ -99,7 +97,6 @@ namespace UnityEngine
     {
         public static Color color = Color.white;
         public static Color backgroundColor = Color.white;
-        public static Color contentColor = Color.white;
         public static bool enabled = true;
         public static int depth;
         public static Matrix4x4 matrix = Matrix4x4.identity;

@@ -23,7 +23,6 @@ namespace UnityEngine
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -98,10 +97,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return Held(key); }
         public static bool GetKeyDown(KeyCode key) { return Held(key) && !before.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !Held(key) && before.Contains(key); }
         public static bool GetMouseButton(int button) { return Held(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         /// <summary>In screen pixels with the origin at the bottom left, as Unity gives it.</summary>
         public static Vector3 mousePosition { get { return new Vector3(mouse.x, Screen.height - mouse.y, 0f); } }
@@ -110,7 +107,6 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
-        public static bool multiTouchEnabled = false;
 
         public static float GetAxis(string axis)
         {

@@ -9,7 +9,6 @@ namespace UnityEngine
     [Flags]
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
     public struct RaycastHit
     {
@@ -18,7 +17,6 @@ namespace UnityEngine
         public Vector3 normal;
         public Collider collider;
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody>() : null; } }
     }
 
     public class Collision
@@ -32,7 +30,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         public Bounds bounds { get { return Physics.Shape(this).Box(); } }
     }
 
@@ -62,10 +59,7 @@ namespace UnityEngine
         public float radius = 0.5f;
         public float height = 2f;
         public float stepOffset = 0.3f;
-        public float slopeLimit = 45f;
-        public float skinWidth = 0.08f;
         public CollisionFlags collisionFlags;
-        public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
         public Vector3 velocity;
 
         public CollisionFlags Move(Vector3 motion)
@@ -74,19 +68,16 @@ namespace UnityEngine
             velocity = motion / Time.fixedDeltaTime;
             return collisionFlags;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime + Vector3.down * 0.1f); return isGrounded; }
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool useGravity = true;
         public bool isKinematic;
         public float mass = 1f;
         public float drag;
 
-        public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
 
         /// <summary>A push away from the blast centre, weaker with distance, plus the upward lift.</summary>
         public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier)
@@ -103,14 +94,12 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
         public static int defaultSolverIterations = 6;
         static readonly bool[,] ignored = new bool[32, 32];
 
         /// <summary>The layer collision matrix of the project's settings.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { ignored[layer1, layer2] = ignored[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1, layer2]; }
         static bool Ignored(Collider a, Collider b) { return ignored[a.gameObject.layer & 31, b.gameObject.layer & 31]; }
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGB24 = 3 }
 
     public class Material : Object
@@ -28,7 +27,6 @@ namespace UnityEngine
             get { return materials[0]; }
             set { materials = new[] { value }; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials
         {
             get
@@ -71,7 +69,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode;
     }
 
     public class Texture2D : Texture
@@ -80,7 +77,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[Math.Max(0, width * height)]; }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear; }
         public void Apply() { }
 
         /// <summary>Reads a PNG's size from its header; the picture itself is not decoded.</summary>
@@ -107,8 +103,6 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool mute;
-        public bool playOnAwake = true;
         public bool isPlaying;
 
         /// <summary>Every sound asked for, newest last, so a run can be read.</summary>
@@ -146,7 +140,6 @@ namespace UnityEngine
     public class Animation : Behaviour, System.Collections.IEnumerable
     {
         public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
         public List<AnimationClip> clips = new List<AnimationClip>();
         public string playing = "";
@@ -159,7 +152,6 @@ namespace UnityEngine
             clips.Add(c);
         }
         public AnimationClip GetClip(string n) { return clips.Find(x => x != null && x.name == n); }
-        public int GetClipCount() { return clips.Count; }
         public AnimationState this[string n] { get { AnimationClip c = GetClip(n); return c == null ? null : new AnimationState { name = n, clip = c, wrapMode = c.wrapMode, enabled = playing == n }; } }
 
         public bool Play() { return Play(clip != null ? clip.name : (clips.Count > 0 ? clips[0].name : "")); }
@@ -174,7 +166,6 @@ namespace UnityEngine
         public void CrossFade(string n, float fade) { Play(n); }
         public void Stop() { playing = ""; }
         public void Stop(string n) { if (playing == n) playing = ""; }
-        public bool IsPlaying(string n) { return playing == n; }
         public bool isPlaying { get { return playing != ""; } }
         public System.Collections.IEnumerator GetEnumerator()
         {
@@ -186,7 +177,6 @@ namespace UnityEngine
     {
         public bool isPlaying;
         public float startSize = 1f;
-        public float startSpeed = 1f;
         public void Play() { isPlaying = true; }
         public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -196,7 +186,6 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public float intensity = 1f;
         public Color color = Color.white;
     }
 
@@ -204,10 +193,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float orthographicSize = 5f;
-        public bool orthographic;
         public Color backgroundColor = Color.black;
         public float depth;
 
@@ -249,8 +234,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Material skybox;
-        public static bool fog;
-        public static Color ambientLight = Color.white;
     }
 
     public static class QualitySettings
@@ -258,7 +241,6 @@ namespace UnityEngine
         static int level = 2;
         public static void SetQualityLevel(int index) { level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
-        public static int GetQualityLevel() { return level; }
     }
 
     /// <summary>Editor drawing aids: they only record what would be drawn.</summary>
