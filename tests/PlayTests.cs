@@ -11,7 +11,7 @@ public class PlayTests
     static float Flat(dynamic a, dynamic b) { return (float)Math.Sqrt(Math.Pow(a.x - b.x, 2) + Math.Pow(a.z - b.z, 2)); }
 
     /// <summary>Fires a spawn point of enemy type eid near the hero, as MapManager fires them.</summary>
-    public static dynamic Spawn(GameRun game, int eid, float dx, float dz)
+    internal static dynamic Spawn(GameRun game, int eid, float dx, float dz)
     {
         dynamic map = game.Call("MapManager", "GetInstance");
         dynamic hero = game.Call("Player", "GetMyPlayer");
@@ -26,7 +26,7 @@ public class PlayTests
     }
 
     /// <summary>The hero, down to 1 hp, takes an enemy's hit.</summary>
-    public static void Kill(GameRun game)
+    internal static void Kill(GameRun game)
     {
         dynamic hero = game.Call("Player", "GetMyPlayer");
         dynamic enemy = Spawn(game, 0, 2, 0);
