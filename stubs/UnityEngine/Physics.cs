@@ -127,16 +127,19 @@ namespace UnityEngine
             }
 
             /// <summary>Distance from a point to the shape's surface, 0 when inside.</summary>
-            public float Distance(Vector3 p)
+            public float Distance(Vector3 p) { return (p - Closest(p)).magnitude; }
+
+            /// <summary>The point of the shape nearest to a point, the point itself when inside.</summary>
+            public Vector3 Closest(Vector3 p)
             {
                 if (kind == 0)
                 {
                     Vector3 l = Quaternion.Inverse(rot) * (p - c);
-                    Vector3 q = new Vector3(Mathf.Clamp(l.x, -half.x, half.x), Mathf.Clamp(l.y, -half.y, half.y), Mathf.Clamp(l.z, -half.z, half.z));
-                    return (l - q).magnitude;
+                    return c + rot * new Vector3(Mathf.Clamp(l.x, -half.x, half.x), Mathf.Clamp(l.y, -half.y, half.y), Mathf.Clamp(l.z, -half.z, half.z));
                 }
-                if (kind == 1) return Math.Max(0f, (p - c).magnitude - r);
-                return Math.Max(0f, (p - Closest(a, b, p)).magnitude - r);
+                Vector3 core = kind == 1 ? c : Physics.Closest(a, b, p);
+                float d = (p - core).magnitude;
+                return d <= r ? p : core + (p - core) * (r / d);
             }
 
             /// <summary>Points along the shape's core with the radius around them, for overlap tests.</summary>
@@ -360,9 +363,20 @@ namespace UnityEngine
                 if (c.isTrigger || c is CharacterController || c.transform.IsChildOf(t) || t.IsChildOf(c.transform) || Ignored(cc, c)) continue;
                 WorldShape w = Shape(c);
                 if (!w.Box().Intersects(reach)) continue;
-                if (Overlap(me, w, 0.001f)) continue; // already inside: let it move out
+                if (Overlap(me, w, 0.05f)) continue; // already inside: let it move out
                 solids.Add(w);
             }
+            // A shape that sank a little into a collider is first pushed back out of it, so it
+            // slides along it and on along the next one in line.
+            Vector3 push = Vector3.zero;
+            foreach (WorldShape w in solids)
+                foreach (KeyValuePair<Vector3, float> s in me.Spheres())
+                {
+                    Vector3 p = s.Key + push, q = w.Closest(p);
+                    float gap = (p - q).magnitude;
+                    if (gap < s.Value && gap > 1e-5f) push += (p - q) / gap * (s.Value - gap + 0.001f);
+                }
+            me.c += push; me.a += push; me.b += push;
             Func<Vector3, bool> blocked = delta =>
             {
                 WorldShape s = me;
@@ -397,13 +411,15 @@ namespace UnityEngine
                 if (f < 1f) flags |= motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
                 done += v * f;
             }
-            t.position += done;
+            t.position += push + done;
             return flags;
         }
 
         /// <summary>
         /// How much of step (a fraction) can be added to start before the shape is blocked: the path
-        /// is walked in short steps so thin colliders are not skipped, then the first block is narrowed.
+        /// is walked in short steps so thin colliders are not skipped, then the first block is narrowed
+        /// and backed off by a thin skin, so a shape that rests against one collider stays clear of it
+        /// and can slide on along the next one in line.
         /// </summary>
         static float Free(Func<Vector3, bool> blocked, Vector3 start, Vector3 step)
         {
@@ -418,7 +434,7 @@ namespace UnityEngine
                     float mid = (lo + hi) * 0.5f;
                     if (blocked(start + step * mid)) hi = mid; else lo = mid;
                 }
-                return lo;
+                return Math.Max(0f, lo - 0.002f / step.magnitude);
             }
             return 1f;
         }
