@@ -283,7 +283,17 @@ static class Prefabs
         return exits.TryGetValue(key, out e) ? e : "F";
     }
 
-    /// <summary>A room: its bound (also the floor), then its exits; a boss room holds its boss instead.</summary>
+    /// <summary>A wall collider like wallsolid's, centred at (x, z) in the room's frame; a turned one runs along z.</summary>
+    static void Wall(GameObject room, float x, float z, bool turned, float width = 20)
+    {
+        GameObject wall = Make("wall", room, x, 0, z);
+        if (turned) wall.transform.localEulerAngles = new Vector3(0, 90, 0);
+        BoxCollider b = wall.AddComponent<BoxCollider>();
+        b.size = new Vector3(width, 10, 1);
+        b.center = new Vector3(0, 5, 0);
+    }
+
+    /// <summary>A room: its bound (also the floor), its walls, then its exits; a boss room holds its boss instead.</summary>
     public static GameObject Room(string name, string exitKey, string boss = null)
     {
         GameObject room = Make(name);
@@ -292,6 +302,27 @@ static class Prefabs
         bound.transform.localScale = new Vector3(20, 1, 20);
         bound.AddComponent<MeshRenderer>();
         bound.AddComponent<BoxCollider>();
+        if (name == "bossroom7")
+        {
+            // Map 11's only room, root at (0, 0, -10): it takes in the hero's start at the origin
+            // and setLandingPos's box (x -6..6, z 36..44), x -20..20 and z -10..50 in the world.
+            bound.transform.localPosition = new Vector3(0, -0.5f, 30);
+            bound.transform.localScale = new Vector3(40, 1, 60);
+            Wall(room, -20, 30, true, 60);
+            Wall(room, 20, 30, true, 60);
+            Wall(room, 0, 0, false, 40);
+            Wall(room, 0, 60, false, 40);
+        }
+        string exitCodes = boss != null ? "" : Exits(exitKey);
+        bool starting = name.StartsWith("startingroom");
+        if (name != "bossroom7")
+        {
+            // Every edge that no exit leads through is closed; the entrance only in a starting room.
+            if (!exitCodes.Contains('L')) Wall(room, -10, 10, true);
+            if (!exitCodes.Contains('R')) Wall(room, 10, 10, true);
+            if (!exitCodes.Contains('F') && !exitCodes.Contains('D')) Wall(room, 0, 20, false);
+            if (starting) Wall(room, 0, 0, false);
+        }
         if (boss != null)
         {
             Enemy_(boss).transform.SetParent(room.transform, false);
@@ -321,7 +352,7 @@ static class Prefabs
             area.AddComponent<MeshRenderer>();
             area.AddComponent<keyArea>();
         }
-        foreach (char c in Exits(exitKey))
+        foreach (char c in exitCodes)
         {
             GameObject arrow = Make("doorArrow", room);
             arrow.tag = "doorArrow";

@@ -77,6 +77,23 @@ public class EndTests
     }
 
     [Fact]
+    public void OnTheLastStageAContinueWithHeartsLandsTheHeroOnItsRoomsFloor()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn11\nframes 2\nclick btnstart\nframes 400");
+            Die(game);
+            int lives = game.Call("GameUI", "getLivesCount");
+            game.Run("click btnContinueHearts\nframes 120");
+            Assert.Equal(lives - 1, game.Call("GameUI", "getLivesCount"));
+            // The last stage lands the hero at y 10 in its fixed box, from where it falls to the floor.
+            dynamic at = game.Call("Player", "GetMyPlayer").transform.position;
+            Assert.Equal(0f, (float)at.y, 1);
+            Assert.InRange((float)at.z, 36f, 44f);
+        }
+    }
+
+    [Fact]
     public void TheFreeGiftCratePaysFiftyToFiftyNineCoinsEveryFourHours()
     {
         using (GameRun game = new GameRun())

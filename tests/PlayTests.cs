@@ -88,8 +88,18 @@ public class PlayTests
             hero.invFrame = 100000;
             dynamic archer = Spawn(game, 1, -4, 0);
             dynamic spawner = Spawn(game, 2, 4, 0);
-            string world = game.Run("frames 300\nworld");
-            Assert.Contains("weapon1 (", world);
+            // Walls end the arrows, so the frames are watched a few at a time for the archer's own.
+            bool shot = false;
+            for (int i = 0; i < 30; i++)
+            {
+                game.Run("frames 10");
+                foreach (dynamic child in game.Get("MapManager", "rootRoom").transform)
+                {
+                    dynamic arrow = child.GetComponent("Weapon");
+                    if (arrow != null && arrow.weaponType == 1 && arrow.objParent == archer) shot = true;
+                }
+            }
+            Assert.True(shot, "the archer shoots");
             int called = 0;
             foreach (dynamic child in spawner.transform) if (child.GetComponent("Enemy") != null) called++;
             Assert.True(called > 0, "the spawner called up enemies");
