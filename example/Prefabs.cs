@@ -302,6 +302,7 @@ static class Prefabs
         bound.transform.localScale = new Vector3(20, 1, 20);
         bound.AddComponent<MeshRenderer>();
         bound.AddComponent<BoxCollider>();
+        string exitCodes = boss != null ? "" : Exits(exitKey);
         if (name == "bossroom7")
         {
             // Map 11's only room, root at (0, 0, -10): it takes in the hero's start at the origin
@@ -313,15 +314,13 @@ static class Prefabs
             Wall(room, 0, 0, false, 40);
             Wall(room, 0, 60, false, 40);
         }
-        string exitCodes = boss != null ? "" : Exits(exitKey);
-        bool starting = name.StartsWith("startingroom");
-        if (name != "bossroom7")
+        else
         {
             // Every edge that no exit leads through is closed; the entrance only in a starting room.
             if (!exitCodes.Contains('L')) Wall(room, -10, 10, true);
             if (!exitCodes.Contains('R')) Wall(room, 10, 10, true);
             if (!exitCodes.Contains('F') && !exitCodes.Contains('D')) Wall(room, 0, 20, false);
-            if (starting) Wall(room, 0, 0, false);
+            if (name.StartsWith("startingroom")) Wall(room, 0, 0, false);
         }
         if (boss != null)
         {
