@@ -112,8 +112,10 @@ static class Prefabs
     {
         GameObject g = Make(name);
         g.AddComponent<MeshRenderer>();
-        Controller(g, 0.6f, 2f);
-        Trigger(g, 0.9f, 1f);
+        // The wormulon's routine keeps it a unit down (y -1), so its body stands a unit higher.
+        float lift = name == "enemywormulon" ? 1 : 0;
+        Controller(g, 0.6f, 2f).center += Vector3.up * lift;
+        Trigger(g, 0.9f, 1f + lift);
         Anim(g, name, clips);
         Enemy e = g.AddComponent<Enemy>();
         Path(g, "body/shoulderR/armR");
@@ -134,7 +136,17 @@ static class Prefabs
             GameObject flail = Make("flail", g, 1, 1, 0);
             Trigger(flail, 0.5f, 0);
             flail.AddComponent<Attachment>();
+            Path(g, "knightbody/knightleftshoulder/knightleftarm/sword");
         }
+        if (name == "enemybrock")
+        {
+            // The rock on a chain that its routine swings; the rock hits what it meets.
+            Path(g, "body/shoulderL/armL/fistL");
+            Make("chain", g);
+            Trigger(Make("rock", g, 0, 1, 8), 0.5f, 0);
+        }
+        if (name == "enemyshmeenus") Path(g, "body/leftshoulder/leftarm");
+        if (name == "enemywizard") Path(g, "Cube_002/rightshoulder_001/weapon");
         if (name == "enemyratking")
         {
             Path(g, "body/rightshoulder/rightarm");
@@ -199,6 +211,8 @@ static class Prefabs
             if (controlled.Contains(t)) Controller(g, 0.2f, 0.4f).center = Vector3.zero;
             if (t >= 20 && t <= 31) Make("sprite", g).AddComponent<SpriteRenderer>();
             if (t == 33 || t == 44) Make("gun", g, 0, 1, 0);
+            // The baker's crate has a box collider, which it turns off once it lands.
+            if (t == 11) { BoxCollider b = g.AddComponent<BoxCollider>(); b.isTrigger = true; b.size = Vector3.one * 0.6f; b.center = new Vector3(0, 0.35f, 0); }
             if (t == 35 || t == 46) { BoxCollider b = g.AddComponent<BoxCollider>(); b.isTrigger = true; b.size = new Vector3(4, 2, 1); b.center = new Vector3(0, 1.05f, 0); }
             Weapon w = g.AddComponent<Weapon>();
             if (t == 2 || t == 41) w.walkSpeed = 0.13f;
@@ -293,6 +307,14 @@ static class Prefabs
         b.center = new Vector3(0, 5, 0);
     }
 
+    /// <summary>A plain 6 x 6 area centred at (x, z) in the room's frame.</summary>
+    static GameObject Area(GameObject room, float x, float z)
+    {
+        GameObject area = Make("area", room, x, 0, z);
+        area.transform.localScale = new Vector3(6, 1, 6);
+        return area;
+    }
+
     /// <summary>A room: its bound (also the floor), its walls, then its exits; a boss room holds its boss instead.</summary>
     public static GameObject Room(string name, string exitKey, string boss = null)
     {
@@ -326,6 +348,10 @@ static class Prefabs
         {
             Enemy_(boss).transform.SetParent(room.transform, false);
             room.transform.Find(boss).localPosition = new Vector3(0, 0, 4);
+            // The areas in its room that the boss picks random spots in.
+            Enemy e = room.transform.Find(boss).GetComponent<Enemy>();
+            if (boss == "enemybaker") e.objLink = Area(room, 0, 10);
+            if (boss == "enemywormulon") { e.objLink = Area(room, -6, 10); e.objLink2 = Area(room, 6, 10); }
             return room;
         }
         if (name == "startingroom0")

@@ -113,6 +113,70 @@ public class PlayTests
         }
     }
 
+    /// <summary>The weapons of type weaponType under the map root that owner fired.</summary>
+    static int Fired(GameRun game, dynamic owner, params int[] weaponType)
+    {
+        int n = 0;
+        foreach (dynamic child in game.Get("MapManager", "rootRoom").transform)
+        {
+            dynamic w = child.GetComponent("Weapon");
+            if (w != null && w.objParent == owner && Array.IndexOf(weaponType, (int)w.weaponType) >= 0) n++;
+        }
+        return n;
+    }
+
+    [Fact]
+    public void TheKnightThrowsItsSwordTheBakerDropsCratesAndTheWormulonStaysOnTheFloor()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(ToStage1 + "frames 300");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic knight = Spawn(game, 5, 0, 6);
+            bool thrown = false;
+            for (int i = 0; i < 20 && !thrown; i++)
+            {
+                hero.hp = hero.maxHP;
+                game.Run("frames 10");
+                thrown = Fired(game, knight, 17, 18) > 0;
+            }
+            Assert.True(thrown, "the knight throws its sword");
+
+            // In its crate phase the baker drops a crate every 10 frames.
+            dynamic baker = game.Call("UnityEngine.GameObject", "Find", "enemybaker").GetComponent("Enemy");
+            hero.transform.position = hero.pos = baker.transform.position - baker.transform.parent.forward * 8f;
+            game.Run("frames 5");
+            baker.setState(baker.ENEMYBAKER + baker.AIATTACK2);
+            int crates = 0;
+            for (int i = 0; i < 15; i++)
+            {
+                hero.hp = hero.maxHP;
+                game.Run("frames 10");
+                crates = Math.Max(crates, Fired(game, baker, 11));
+            }
+            Assert.True(crates >= 2, "the baker drops crates");
+            Assert.DoesNotContain("Exception", game.Log);
+        }
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn8\nframes 2\nclick btnstart\nframes 400");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic worm = game.Call("UnityEngine.GameObject", "Find", "enemywormulon").GetComponent("Enemy");
+            dynamic near = worm.transform.position - worm.transform.parent.forward * 8f;
+            near.y = 0f;
+            hero.transform.position = hero.pos = near;
+            // Past its 300-frame intro it sinks onto the floor and no further, and shots reach it.
+            for (int i = 0; i < 8; i++)
+            {
+                hero.hp = hero.maxHP;
+                game.Run("hold N 50");
+            }
+            Assert.InRange((float)worm.transform.position.y, -3f, 0f);
+            Assert.True(worm.hp < worm.maxHP, "the wormulon takes a hit");
+            Assert.DoesNotContain("Exception", game.Log);
+        }
+    }
+
     [Fact]
     public void ShotsKillAnEnemyForXPAKillAndCoinsAndADeadHeroEndsTheGame()
     {
