@@ -346,10 +346,10 @@ static class Prefabs
         }
         if (boss != null)
         {
-            Enemy_(boss).transform.SetParent(room.transform, false);
-            room.transform.Find(boss).localPosition = new Vector3(0, 0, 4);
+            Enemy e = Enemy_(boss).GetComponent<Enemy>();
+            e.transform.SetParent(room.transform, false);
+            e.transform.localPosition = new Vector3(0, 0, 4);
             // The areas in its room that the boss picks random spots in.
-            Enemy e = room.transform.Find(boss).GetComponent<Enemy>();
             if (boss == "enemybaker") e.objLink = Area(room, 0, 10);
             if (boss == "enemywormulon") { e.objLink = Area(room, -6, 10); e.objLink2 = Area(room, 6, 10); }
             return room;

@@ -93,11 +93,7 @@ public class PlayTests
             for (int i = 0; i < 30; i++)
             {
                 game.Run("frames 10");
-                foreach (dynamic child in game.Get("MapManager", "rootRoom").transform)
-                {
-                    dynamic arrow = child.GetComponent("Weapon");
-                    if (arrow != null && arrow.weaponType == 1 && arrow.objParent == archer) shot = true;
-                }
+                if (Fired(game, archer, 1) > 0) shot = true;
             }
             Assert.True(shot, "the archer shoots");
             int called = 0;
