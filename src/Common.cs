@@ -188,6 +188,7 @@ public class Common : MonoBehaviour
         {
             return;
         }
+        oldMusicURL = file;
         music.clip = (AudioClip)Resources.Load(file);
     }
 
@@ -197,10 +198,11 @@ public class Common : MonoBehaviour
         {
             return;
         }
-        if (file == null || file == string.Empty || file == oldMusicURL)
+        if (file == null || file == string.Empty || (file == oldMusicURL && music.isPlaying))
         {
             return;
         }
+        oldMusicURL = file;
         music.clip = (AudioClip)Resources.Load(file);
         music.Play();
     }
@@ -792,9 +794,13 @@ public class Common : MonoBehaviour
         print("receiveGameStatus " + playerStr);
         for (int i = 0; i < parts.Length; i++)
         {
+            if (parts[i].Length == 0)
+            {
+                continue;
+            }
             string playerID = parts[i].Split(new char[] { '_' })[0];
-            string nickName = parts[i].Split(new char[] { '_' })[1];
-            int skinID = int.Parse(parts[i].Split(new char[] { '_' })[2]);
+            string nickName = parts[i].Substring(playerID.Length + 1, parts[i].LastIndexOf('_') - playerID.Length - 1);
+            int skinID = int.Parse(parts[i].Substring(parts[i].LastIndexOf('_') + 1));
             MapManager.GetInstance().spawnPlayer(playerID, nickName, skinID);
         }
         sendSpawnPlayer("p" + PhotonNetwork.player.ID, PhotonNetwork.player.name);
@@ -919,6 +925,10 @@ public class Common : MonoBehaviour
     private void receiveUpdatePlayer(string objectID, int weaponType, int weaponLV, int petID1, int petID2, int homingID)
     {
         GameObj obj = (GameObj)MapManager.GetInstance().objectMap[objectID];
+        if (obj == null)
+        {
+            return;
+        }
         Character character = obj.GetComponent<Character>();
         if (character != null)
         {

@@ -1387,7 +1387,7 @@ public class GameUI : MonoBehaviour
 					unlockedStageID[1, i] = 1;
 				}
 				qualityLevel = 0;
-				if(aspectRatio > 1200)
+				if(deviceWidth > 1200)
 					qualityLevel = 1;
 				playCount = 0;
 				
@@ -1812,7 +1812,7 @@ public class GameUI : MonoBehaviour
 		if(state == ST_STAGECLEAR) {
             if (stateFrame == 1)
             {
-                endTime = (int)Time.time * 1000;
+                endTime = (int)(Time.time * 1000);
 
                 if (unlockedStageID[saveRecordID, 1] < mapID + 1)
                 {
@@ -3333,7 +3333,7 @@ public class GameUI : MonoBehaviour
         for (int i = 1; i <= 4; i++)
         {
             GameUI.myLevel[i] = gd["myLevel" + i].AsInt;
-            GameUI.myXP[i] = gd["myXP" + i].AsInt;
+            GameUI.myXP[i] = gd["myXP" + i].AsFloat;
             if (GameUI.myXP[i] > GameUI.getMaxXP(GameUI.myLevel[i]))
                 GameUI.myXP[i] = GameUI.getMaxXP(GameUI.myLevel[i]);
             GameUI.unlockedStageID[0, i] = gd["unlockedStageID0_" + i].AsInt;
@@ -3352,7 +3352,7 @@ public class GameUI : MonoBehaviour
             }
             GameUI.hasSound = GameUI.hasMusic = true;
             qualityLevel = 0;
-            if (GameUI.aspectRatio > 1200)
+            if (deviceWidth > 1200)
                 qualityLevel = 1;
 
             GameUI.isFullUnlock = false;
@@ -3672,6 +3672,7 @@ public class GameUI : MonoBehaviour
         {
             MapManager.GetInstance().removeRooms();
             GameUI.setState(ST_STORY0 + 5);
+            return;
         }
 
         if (PhotonNetwork.player.isMasterClient)

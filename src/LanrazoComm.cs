@@ -50,6 +50,7 @@ public class LanrazoComm : MonoBehaviour
 			var rmessage = reqJson ["cmdsRes"][0]["message"];
 			var rpayload = reqJson ["cmdsRes"][0]["payload"];
 		}
+		request.Dispose();
 	}
 
 
@@ -71,6 +72,7 @@ public class LanrazoComm : MonoBehaviour
 		yield return request;
 		if(request.error != null){
 			print ("request error: " + request.error);
+			result(null);
 		}
 		else {
 			print ("request success");
@@ -83,6 +85,7 @@ public class LanrazoComm : MonoBehaviour
 			print(rpayload["mapData"].Value);
 			result(rpayload["mapData"].Value);
 		}
+		request.Dispose();
 	}
 	public static string Encrypt(string toEncrypt)
 	{

@@ -456,7 +456,7 @@ public class MapManager : MonoBehaviour
     {
         // The cast applies before the multiply, so the time is in whole seconds times 1000. For
         // example, 12.7 s gives 12000.
-        GameUI.startTime = (int) Time.time * 1000;
+        GameUI.startTime = (int) (Time.time * 1000);
         GameUI.keyCountTotalInMap = 0;
 		GameUI.enermyKills = 0;
         // Each map has its own exit room; map 11's only room stands at the origin.

@@ -58,6 +58,7 @@ public class uiCrossPromote : MonoBehaviour {
         {
             Debug.Log("ERROR: " + www.error);
         }
+        www.Dispose();
     }
 
     IEnumerator LoadAppDetails()

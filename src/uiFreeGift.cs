@@ -79,10 +79,10 @@ public class uiFreeGift : MonoBehaviour
 				if (k >= GameUI.MaxCoinIndex)
 					break;
 				GameObject go = GameUI.GetInstance ().getCoin ();
-				go.GetComponent<SphereCollider>().enabled = false;
-				Common.SetLayerRecursively(go, LayerMask.NameToLayer("UI"));
 				if (go == null)
 					continue;
+				go.GetComponent<SphereCollider>().enabled = false;
+				Common.SetLayerRecursively(go, LayerMask.NameToLayer("UI"));
 
 				Vector3 screenPositionRand = camera.ScreenToWorldPoint (new Vector3 (Random.Range (0, Screen.width),
 			                                             Random.Range (0, Screen.height), Camera.main.transform.position.z));

@@ -58,6 +58,20 @@ public class PartsTests
             game.Set("GameUI", "myPetID1", 1);
             common.sendUpdatePlayer();
             Assert.Equal(1, (int)hero.petType1);
+            // An update for a player not spawned here yet is dropped.
+            GameRun.Send(common, "receiveUpdatePlayer", "p9", 21, 1, 0, 0, 0);
+            // A joiner spawns the players of the host's status; a name may hold an underscore, the list may be empty.
+            game.Set("Common", "hasGameStatus", false);
+            GameRun.Send(common, "receiveGameStatus", 1, 42, "", "", "", "p9_Sir_Lance_3", hero.pos);
+            dynamic other = game.Call("MapManager", "GetInstance").objectMap["p9"];
+            Assert.Equal("Sir_Lance", (string)other.nickName);
+            Assert.Equal(3, (int)other.skinID);
+            game.Set("Common", "hasGameStatus", false);
+            GameRun.Send(common, "receiveGameStatus", 1, 42, "", "", "", "", hero.pos);
+            // The host's clear of the last map plays the ending and chooses no next map.
+            game.Set("GameUI", "mapID", 11);
+            game.Call("GameUI", "GetInstance").onDoneClearStage();
+            Assert.Equal(15, game.Get("GameUI", "state"));
 
             lobby.Disconnect();
             Assert.Equal(0, lobby.playerList.Count);

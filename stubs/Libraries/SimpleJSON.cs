@@ -1,5 +1,5 @@
 // Small working replacement of SimpleJSON (the edition with JSONClass), built on System.Text.Json:
-// nodes with string and int indexers, Count, Value, AsInt, AsBool, conversions to and from
+// nodes with string and int indexers, Count, Value, AsInt, AsFloat, AsBool, conversions to and from
 // string, and ToString giving JSON. A missing key or index gives a node that equals null.
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,10 @@ namespace SimpleJSON
                 double d;
                 return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0;
             }
+        }
+        public virtual float AsFloat
+        {
+            get { float f; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f; }
         }
         public virtual bool AsBool
         {
