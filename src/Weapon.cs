@@ -17,6 +17,11 @@ public class Weapon : GameObj {
     /// </summary>
     public static ArrayList weaponList = new ArrayList();
 
+    /// <summary>
+    /// Pets, turrets, rings, walls, bubbles, lightning and heal zones last through their contacts.
+    /// </summary>
+    static readonly int[] lastingTypes = { 7, 33, 34, 35, 36, 38, 39, 44, 45, 46, 47, 49, 50 };
+
     #region Lifecycle
     void Start() {
         base.Start();
@@ -145,8 +150,8 @@ public class Weapon : GameObj {
 
     /// <summary>
     /// Spawns the objDie blast carrying this weapon's team and current damage, then removes this
-    /// weapon. Also reached from both Unity collision callbacks, so any contact ends the
-    /// projectile.
+    /// weapon. Also reached from both Unity collision callbacks, so any contact ends a
+    /// projectile; the lastingTypes stay.
     /// </summary>
     void IsHit() {
         GameObject objFX = TrashMan.spawn(objDie, transform.position, Quaternion.identity);
@@ -1246,11 +1251,11 @@ public class Weapon : GameObj {
     }
 
     void OnTriggerEnter(Collider col) {
-        IsHit();
+        if (System.Array.IndexOf(lastingTypes, weaponType) < 0) IsHit();
     }
 
     void OnCollisionEnter(Collision collision) {
-        IsHit();
+        if (System.Array.IndexOf(lastingTypes, weaponType) < 0) IsHit();
     }
     #endregion
 }

@@ -68,6 +68,11 @@ public class PlayTests
             world = game.Run("hold B 5\nframes 20\nworld");
             Assert.True(game.Get("GameUI", "chargeRatioC") < 0.01f, "the cast used the charge");
             Assert.Contains("weapon37", world);
+
+            // The turret stands through an enemy's touch.
+            dynamic touch = Spawn(game, 0, 3, 0);
+            touch.transform.position = touch.pos = game.Call("UnityEngine.GameObject", "Find", "weapon33").transform.position;
+            Assert.Contains("weapon33", game.Run("frames 5\nworld"));
         }
     }
 
