@@ -559,6 +559,7 @@ public partial class Enemy : Character {
 			if (stateFrame>240) {
 				setState(defaultState);
 			}
+			return;
 		}
 		
 		

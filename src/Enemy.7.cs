@@ -81,7 +81,7 @@ public partial class Enemy : Character {
                 // A boss spawner loses 5 hp for each minion it spawns. Spawning itself wears the
                 // boss down.
                 if (isBoss) {
-                    if (hp > 0) {
+                    if (hp > 5) {
                         hp -= 5;
                     } else {
                         hp = 0;

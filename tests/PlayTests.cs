@@ -179,6 +179,39 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheRatKingsIntroRunsOutWithTheHeroAwayAndTheBossSpawnerWearsItselfOut()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn5\nframes 2\nclick btnstart\nframes 400");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic rat = game.Call("UnityEngine.GameObject", "Find", "enemyratking").GetComponent("Enemy");
+            dynamic start = hero.transform.position;
+            hero.transform.position = hero.pos = rat.transform.position - rat.transform.parent.forward * 12f;
+            game.Run("frames 5");
+            Assert.Equal(rat.ENEMYRATKING + rat.AIINTRO, rat.state);
+            // Woken, it plays its 240-frame intro out though the hero has gone back to the start.
+            hero.transform.position = hero.pos = start;
+            game.Run("frames 240");
+            Assert.Equal(rat.ENEMYRATKING, rat.state);
+        }
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn3\nframes 2\nclick btnstart\nframes 400");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic spawner = game.Call("UnityEngine.GameObject", "Find", "enemyaborspawnerboss").GetComponent("Enemy");
+            hero.transform.position = hero.pos = spawner.transform.position - spawner.transform.parent.forward * 12f;
+            game.Run("frames 5");
+            // Each minion costs the boss spawner 5 hp; the one that takes its last hp kills it.
+            spawner.setState(spawner.ENEMYABORSPAWNER);
+            spawner.hp = 5f;
+            game.Run("frames 2");
+            Assert.Equal(0f, (float)spawner.hp);
+            Assert.Equal(spawner.S_DIE, spawner.state);
+        }
+    }
+
+    [Fact]
     public void ShotsKillAnEnemyForXPAKillAndCoinsAndADeadHeroEndsTheGame()
     {
         using (GameRun game = new GameRun())
