@@ -564,7 +564,7 @@ public class Player:Character
 				camPos.y += 6;
 				camPos.z -= 3;
 			}
-			if ( GameUI.mapID == 9 )
+			else if ( GameUI.mapID == 9 )
 			{
 				for (int i = 0; i < GameUI.midBossList.Count; i++)
 				{
