@@ -580,7 +580,7 @@ public partial class Enemy : Character{
 				GetComponent<Animation>().Play(hurtAnim);
 			}
 			
-			if((Common.FrameCount()-hurtFrame)%10==9 && stateFrame%120<100){
+			if((Common.FrameCount()-hurtFrame)%10==9 && stateFrame%180<100){
 				GetComponent<Animation>().Play(walkAnim);
 			}
 			if(stateFrame%180==100){
@@ -611,10 +611,10 @@ public partial class Enemy : Character{
 				Common.PlaySound("enemybakerhoming");
 			}
 			// During the first 30 frames of each 180, a homing projectile spawns every 5 frames.
-			// Its angle is behind the boss, plus a random amount in [-0.2, 3.8).
+			// Its angle is behind the boss, plus a random amount in [-2, 2).
 			if(stateFrame%180<30 && stateFrame%5==0){
 				float angle2 = (float)Mathf.PI+angle;
-				angle2 = angle2+(-0.2f+Common.Rnd(4f, this));
+				angle2 = angle2+(-2f+Common.Rnd(4f, this));
 				float angle3 = angle2;
 				Vector3 posFront = new Vector3(
 					Mathf.Sin(angle3)*1.0f,

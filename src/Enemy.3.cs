@@ -362,7 +362,7 @@ public partial class Enemy : Character {
 	}
 	private void doEnemyPoliana()
 	{
-		if (!targetObj || Common.getDist(targetObj.pos.x-pos.x,targetObj.pos.z-pos.z)>18) {
+		if (state != ENEMYPOLIANA+AIDEATH && (!targetObj || Common.getDist(targetObj.pos.x-pos.x,targetObj.pos.z-pos.z)>18)) {
 			vel = Vector3.zero;
 			
 			stateFrame = 0;

@@ -309,7 +309,7 @@ public partial class Enemy:Character{
 		}
 	}
 	void doEnemySlime(){
-		if(!targetObj ||Common.getDist(targetObj.pos.x-pos.x,targetObj.pos.z-pos.z)>18){
+		if(state!=ENEMYSLIME+AIDEATH && (!targetObj ||Common.getDist(targetObj.pos.x-pos.x,targetObj.pos.z-pos.z)>18)){
 			vel=Vector3.zero;
 			stateFrame=0;
 			return;
@@ -396,7 +396,7 @@ public partial class Enemy:Character{
 				float AI=Mathf.Atan2 (targetObj.pos.x-pos.x,targetObj.pos.z-pos.z);
 				float halfPi=3.1415927f/2;
 				// Snaps the facing to the nearest quarter turn.
-				AI=Mathf.RoundToInt (AI/halfPi)*halfPi;
+				angle=AI=Mathf.RoundToInt (AI/halfPi)*halfPi;
 				transform.eulerAngles=new Vector3(0,AI*180/3.1415927f,0);
 				if(targetObj==Player.GetMyPlayer()){
 					ownerID=Common.getMyPlayerID();

@@ -335,9 +335,9 @@ public partial class Enemy : Character
 						objPet [i].pos.z += collisionSpeed;
 					if (objPet [i].pos.z > pos2.z)
 						objPet [i].pos.z -= collisionSpeed;
-					objPet [i].pos.y = pos.y + objPet [i].targetPos.y;
-					if (Common.getDist3 (objPet [i].pos, objPet [i].targetPos) < collisionSpeed)
-						objPet [i].pos = objPet [i].targetPos;
+					objPet [i].pos.y = pos2.y = pos.y + objPet [i].targetPos.y;
+					if (Common.getDist3 (objPet [i].pos, pos2) < collisionSpeed)
+						objPet [i].pos = pos2;
 
 					objPet [i].transform.position = objPet [i].pos;
 				}
@@ -366,8 +366,8 @@ public partial class Enemy : Character
 				vel.y = 0.2F;
 				grav.y = -0.02F;
 				float speed = 0.05F + Common.Rnd (0.12F, this);
-				vel.x = Mathf.Sin (angle) * fadeSpeed;
-				vel.z = Mathf.Cos (angle) * 0.1F;
+				vel.x = Mathf.Sin (angle) * speed;
+				vel.z = Mathf.Cos (angle) * speed;
 			}
 			bool collision = ((control.collisionFlags & CollisionFlags.Below) != 0);  
 			if (collision == true) {
@@ -478,7 +478,7 @@ public partial class Enemy : Character
 					}
 					if (stateFrame % 120 < 40 && count < 20) {
 						float moveAngle = angle + Mathf.PI;
-						moveAngle += -0.2F + Common.Rnd (4F, this);
+						moveAngle += -2F + Common.Rnd (4F, this);
 						float angleOffset = moveAngle;
 						Vector3 angleOffset2 = new Vector3 (Mathf.Sin (angleOffset) * 1, 0.8F,
                                             Mathf.Cos (angleOffset) * 1);
@@ -550,7 +550,7 @@ public partial class Enemy : Character
 					float chargeAngle = Mathf.Atan2 (targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
 					chargeAngle += (-0.5F + Common.Rnd (1F, this));
 					float angleSize = Mathf.PI / 4;
-					chargeAngle = (Mathf.RoundToInt (chargeAngle / angleSize)) * angleSize;
+					angle = chargeAngle = (Mathf.RoundToInt (chargeAngle / angleSize)) * angleSize;
 
 					walkSpeed = 0.08F + Common.Rnd (0.08F, this);
 

@@ -185,7 +185,7 @@ public partial class Enemy : Character {
 
             // Only the owner starts the attack, every 400 frames. sendAction carries the new state
             // and facing to the other clients.
-            if (stateFrame % 400 == 0 && ownerID == Common.getMyPlayerID()) {
+            if (stateFrame % 400 == 0 && targetObj != null && ownerID == Common.getMyPlayerID()) {
                 angle = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
                 transform.eulerAngles = new Vector3(0, angle * 180f / Mathf.PI, 0);
                 setState(ENEMYMAGNEMMAR + AIATTACK1);
@@ -463,13 +463,13 @@ public partial class Enemy : Character {
             if (pos.x + walkSpeed < transform.parent.position.x + targetPos.x) {
                 vel.x = walkSpeed;
             }
-            if (pos.x - walkSpeed > transform.parent.position.x - targetPos.x) {
+            if (pos.x - walkSpeed > transform.parent.position.x + targetPos.x) {
                 vel.x = -walkSpeed;
             }
             if (pos.z + walkSpeed < transform.parent.position.z + targetPos.z) {
                 vel.z = walkSpeed;
             }
-            if (pos.z - walkSpeed > transform.parent.position.z - targetPos.z) {
+            if (pos.z - walkSpeed > transform.parent.position.z + targetPos.z) {
                 vel.z = -walkSpeed;
             }
             angle = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
