@@ -680,7 +680,7 @@ public class GameObj : MonoBehaviour
 			{
 				for (int k = 0; k < render[num2].materials.Length; k++)
 				{
-					render[num2].material.color = colorList[num++];
+					render[num2].materials[k].color = colorList[num++];
 				}
 			}
 		}

@@ -665,8 +665,7 @@ public class Weapon : GameObj {
     }
 
     /// <summary>
-    /// Homing ball like doHoming2 but capped at 0.12 speed. targetObj is used without a null check,
-    /// so a target must exist from frame 1 on.
+    /// Homing ball like doHoming2 but capped at 0.12 speed; without a target it flies straight.
     /// </summary>
     void doVampireBatBall() {
         if (stateFrame == 1) {
@@ -675,7 +674,7 @@ public class Weapon : GameObj {
             walkSpeed = 0.04f;
         }
 
-        if (stateFrame % 5 == 1) {
+        if (stateFrame % 5 == 1 && targetObj != null) {
             float targetAngle = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
             angle = Common.turnTo(angle, targetAngle, 0.05f + walkSpeed * 0.23f);
         }
@@ -689,10 +688,10 @@ public class Weapon : GameObj {
         vel.x = Mathf.Sin(angle) * walkSpeed;
         vel.z = Mathf.Cos(angle) * walkSpeed;
         vel.y = 0;
-        if (pos.y > targetObj.pos.y + 1) {
+        if (targetObj != null && pos.y > targetObj.pos.y + 1) {
             vel.y = -0.1F;
         }
-        if (pos.y < targetObj.pos.y + 1) {
+        if (targetObj != null && pos.y < targetObj.pos.y + 1) {
             vel.y = 0.1F;
         }
 
