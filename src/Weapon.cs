@@ -17,6 +17,11 @@ public class Weapon : GameObj {
     /// </summary>
     public static ArrayList weaponList = new ArrayList();
 
+    /// <summary>
+    /// Pets, turrets, rings, walls, bubbles, lightning and heal zones last through their contacts.
+    /// </summary>
+    static readonly int[] lastingTypes = { 7, 33, 34, 35, 36, 38, 39, 44, 45, 46, 47, 49, 50 };
+
     #region Lifecycle
     void Start() {
         base.Start();
@@ -145,8 +150,8 @@ public class Weapon : GameObj {
 
     /// <summary>
     /// Spawns the objDie blast carrying this weapon's team and current damage, then removes this
-    /// weapon. Also reached from both Unity collision callbacks, so any contact ends the
-    /// projectile.
+    /// weapon. Also reached from both Unity collision callbacks, so any contact ends a
+    /// projectile; the lastingTypes stay.
     /// </summary>
     void IsHit() {
         GameObject objFX = TrashMan.spawn(objDie, transform.position, Quaternion.identity);
@@ -660,8 +665,7 @@ public class Weapon : GameObj {
     }
 
     /// <summary>
-    /// Homing ball like doHoming2 but capped at 0.12 speed. targetObj is used without a null check,
-    /// so a target must exist from frame 1 on.
+    /// Homing ball like doHoming2 but capped at 0.12 speed; without a target it flies straight.
     /// </summary>
     void doVampireBatBall() {
         if (stateFrame == 1) {
@@ -670,7 +674,7 @@ public class Weapon : GameObj {
             walkSpeed = 0.04f;
         }
 
-        if (stateFrame % 5 == 1) {
+        if (stateFrame % 5 == 1 && targetObj != null) {
             float targetAngle = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
             angle = Common.turnTo(angle, targetAngle, 0.05f + walkSpeed * 0.23f);
         }
@@ -684,10 +688,10 @@ public class Weapon : GameObj {
         vel.x = Mathf.Sin(angle) * walkSpeed;
         vel.z = Mathf.Cos(angle) * walkSpeed;
         vel.y = 0;
-        if (pos.y > targetObj.pos.y + 1) {
+        if (targetObj != null && pos.y > targetObj.pos.y + 1) {
             vel.y = -0.1F;
         }
-        if (pos.y < targetObj.pos.y + 1) {
+        if (targetObj != null && pos.y < targetObj.pos.y + 1) {
             vel.y = 0.1F;
         }
 
@@ -1246,11 +1250,11 @@ public class Weapon : GameObj {
     }
 
     void OnTriggerEnter(Collider col) {
-        IsHit();
+        if (System.Array.IndexOf(lastingTypes, weaponType) < 0) IsHit();
     }
 
     void OnCollisionEnter(Collision collision) {
-        IsHit();
+        if (System.Array.IndexOf(lastingTypes, weaponType) < 0) IsHit();
     }
     #endregion
 }

@@ -68,6 +68,11 @@ public class PlayTests
             world = game.Run("hold B 5\nframes 20\nworld");
             Assert.True(game.Get("GameUI", "chargeRatioC") < 0.01f, "the cast used the charge");
             Assert.Contains("weapon37", world);
+
+            // The turret stands through an enemy's touch.
+            dynamic touch = Spawn(game, 0, 3, 0);
+            touch.transform.position = touch.pos = game.Call("UnityEngine.GameObject", "Find", "weapon33").transform.position;
+            Assert.Contains("weapon33", game.Run("frames 5\nworld"));
         }
     }
 
@@ -170,6 +175,39 @@ public class PlayTests
             Assert.InRange((float)worm.transform.position.y, -3f, 0f);
             Assert.True(worm.hp < worm.maxHP, "the wormulon takes a hit");
             Assert.DoesNotContain("Exception", game.Log);
+        }
+    }
+
+    [Fact]
+    public void TheRatKingsIntroRunsOutWithTheHeroAwayAndTheBossSpawnerWearsItselfOut()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn5\nframes 2\nclick btnstart\nframes 400");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic rat = game.Call("UnityEngine.GameObject", "Find", "enemyratking").GetComponent("Enemy");
+            dynamic start = hero.transform.position;
+            hero.transform.position = hero.pos = rat.transform.position - rat.transform.parent.forward * 12f;
+            game.Run("frames 5");
+            Assert.Equal(rat.ENEMYRATKING + rat.AIINTRO, rat.state);
+            // Woken, it plays its 240-frame intro out though the hero has gone back to the start.
+            hero.transform.position = hero.pos = start;
+            game.Run("frames 240");
+            Assert.Equal(rat.ENEMYRATKING, rat.state);
+        }
+        using (GameRun game = new GameRun())
+        {
+            game.Run(StageTests.Unlocked + "click mapbtn3\nframes 2\nclick btnstart\nframes 400");
+            dynamic hero = game.Call("Player", "GetMyPlayer");
+            dynamic spawner = game.Call("UnityEngine.GameObject", "Find", "enemyaborspawnerboss").GetComponent("Enemy");
+            hero.transform.position = hero.pos = spawner.transform.position - spawner.transform.parent.forward * 12f;
+            game.Run("frames 5");
+            // Each minion costs the boss spawner 5 hp; the one that takes its last hp kills it.
+            spawner.setState(spawner.ENEMYABORSPAWNER);
+            spawner.hp = 5f;
+            game.Run("frames 2");
+            Assert.Equal(0f, (float)spawner.hp);
+            Assert.Equal(spawner.S_DIE, spawner.state);
         }
     }
 
